@@ -10,6 +10,13 @@ namespace Cedar.Compression.Zlib
     {
         private CompressionStream pStream;
 
+        /// <summary>Compresses what is written into the stream, with the option's level</summary>
+        public Compress(Stream stream, CompressionOptions option)
+            : base(new CompressionStream(stream, option))
+        {
+            this.pStream = (CompressionStream) OutStream;
+        }
+
         /// <summary>Return CRC for data stream</summary>
         public UInt32 CRC
         {

@@ -10,6 +10,13 @@ namespace Cedar.Compression.Zlib
     {
         private CompressionStream pStream;
 
+        /// <summary>Decompresses what is read from the stream</summary>
+        public Decompress(Stream stream)
+            : base(new CompressionStream(stream, CompressionOptions.Decompress))
+        {
+            this.pStream = (CompressionStream) BaseStream;
+        }
+
         /// <summary>Return CRC for data stream</summary>
         public UInt32 CRC
         {
