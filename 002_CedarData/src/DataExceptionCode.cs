@@ -1,5 +1,3 @@
-using Cedar.Core;
-
 namespace Cedar.Data {
 	/// <summary>
 	/// Members carry implicit values from zero in declaration order, so reordering or inserting

@@ -14,7 +14,7 @@ namespace Cedar.Data
 		protected void CheckTpStringLength( ref TpString str, int maxLength )
 		{
 			if( str.Length > maxLength )
-				throw new DataException( DataExceptionCode.TpStringLengthExceeded, str.Length, maxLength );
+				throw new DataException( DataExceptionCode.InitTpStringTooLong, str.Length, maxLength );
 		}
 
 		/// <summary>
@@ -23,13 +23,13 @@ namespace Cedar.Data
 		protected void	CheckTpInt32Range( ref TpInt32 int32, int rangeMin, int rangeMax )
 		{
 			if( int32.Native < rangeMin || int32.Native > rangeMax )
-				throw new DataException( DataExceptionCode.Uint4LengthInvalid, int32.Native, rangeMin, rangeMax );
+				throw new DataException( DataExceptionCode.InitTpInt32Range, int32.Native, rangeMin, rangeMax );
 		}
 		
 		protected void	CheckTpInt16Range( ref TpInt16 int16, short rangeMin, short rangeMax )
 		{
 			if( int16.Native < rangeMin || int16.Native > rangeMax )
-				throw new DataException( DataExceptionCode.Uint2LengthInvalid, int16.Native, rangeMin, rangeMax );
+				throw new DataException( DataExceptionCode.InitTpInt16Range, int16.Native, rangeMin, rangeMax );
 		}
 
 		/// <summary>

@@ -131,7 +131,7 @@ namespace Cedar.Data
 				// An expected count of zero means "don't check"; a command that is meant to touch
 				// no rows cannot be checked this way.
 				if( enqParams.expectedRowsProcessed != 0 && ( enqParams.expectedRowsProcessed != enqParams.rowsProcessed ) )
-					throw new DataException( DataExceptionCode.UnexpectedRowsProcessed,
+					throw new DataException( DataExceptionCode.InvalidNumOfRowsProcessed,
 														enqParams.rowsProcessed, enqParams.expectedRowsProcessed );
 				faultCode = SqlFaults.NoFault;
 			}
@@ -160,7 +160,7 @@ namespace Cedar.Data
 		{
 			int rowsProcessed = dbCommand.ExecuteNonQuery();
 			if( rowsProcessed != rowsNumber )
-				throw new DataException( DataExceptionCode.UnexpectedRowsProcessed, rowsProcessed, rowsNumber );
+				throw new DataException( DataExceptionCode.InvalidNumOfRowsProcessed, rowsProcessed, rowsNumber );
 		}
 
 		public abstract IDbConnection DbConnection { get; }

@@ -1,6 +1,5 @@
 using System.Data;
 
-using Cedar.Core;
 using Cedar.Data;
 
 namespace Cedar.Data {
