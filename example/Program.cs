@@ -8,10 +8,7 @@ using Cedar.Data;
 using Cedar.Data.MsAccess;
 using Cedar.Data.Types;
 
-/// <summary>
-/// Usage: Example FILE DATABASE. Compresses FILE through Base64 into FILE.b64 and reads it back,
-/// then records FILE in the Files table of DATABASE, which is made when there is none.
-/// </summary>
+/// <summary>A row of the Files table</summary>
 class FileRecord : DatabaseRecord
 {
     public TpString Name;
@@ -31,6 +28,10 @@ class FileRecord : DatabaseRecord
     }
 }
 
+/// <summary>
+/// Usage: Example FILE DATABASE. Compresses FILE through Base64 into FILE.b64 and reads it back,
+/// then records FILE in the Files table of DATABASE, which is made when there is none.
+/// </summary>
 static class Program
 {
     static void Main(string[] args)
