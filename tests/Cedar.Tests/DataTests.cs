@@ -132,6 +132,15 @@ public class DataTests : IDisposable
         Assert.Throws<ObjectDisposedException>(() => db.CloseDatabase());
     }
 
+    static void CheckConnection() => Cedar.Dbg.ConditionNull(null, "no connection", 1);
+    static void Operation() => CheckConnection();
+
+    [Fact]
+    public void A_state_check_names_the_method_that_the_fault_belongs_to()
+    {
+        Assert.Equal("Operation: no connection", Assert.Throws<InvalidOperationException>(Operation).Message);
+    }
+
     [Fact]
     public void Transactions_commit_or_roll_back()
     {
