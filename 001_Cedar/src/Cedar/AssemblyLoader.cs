@@ -29,8 +29,7 @@ namespace Cedar
         /// </summary>
         public override void Terminate()
         {
-            // Calls the same initialize entry point as Initialize.
-            Module.__crt_dll_initialize();
+            Module.__crt_dll_terminate();
         }
 
     }   /* AssemblyLoader */

@@ -102,7 +102,7 @@ namespace Cedar.Compression.Zlib
 
         /// <summary>
         /// When encoding, pending output is flushed into the inner stream before it is closed; a
-        /// null inner stream makes this a no-op.
+        /// null inner stream, as after a first Close, makes this a no-op.
         /// </summary>
         public override void Close()
         {
@@ -115,6 +115,7 @@ namespace Cedar.Compression.Zlib
                 }
 
                 pStream.Close();
+                pStream = null;
             }
         }
 
