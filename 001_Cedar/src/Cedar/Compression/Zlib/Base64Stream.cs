@@ -1,143 +1,127 @@
 namespace Cedar.Compression.Zlib
 {
-    using System;
+    using System.Runtime.InteropServices;
 
-    public partial class Base64Stream
+
+    public enum Base64Options
     {
-        static Base64Stream()
+        Encode          = 0,
+        Decode          = 1
+    }   /* Base64Options */;
+
+    public partial class Base64Stream:  System.IO.Stream
+    {
+        private const int            MAX_BUFFER_SIZE = 4000;
+        /// <summary>
+        /// Encoded output lines are kept to this many characters.
+        /// </summary>
+        private const int            MAX_LINE_LEN  = 0x4c /* 0x4c = 76 */;
+
+        /// <summary>
+        /// Laid out sequentially so the 64-entry table marshals as a fixed inline byte array.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+        private struct CharMap
         {
-            charMap.values = System.Text.Encoding.ASCII.GetBytes(
-                "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/");
+            [MarshalAs(UnmanagedType.ByValArray, ArraySubType = UnmanagedType.U1, SizeConst = 64)]
+            public byte[] values;
         }
 
         /// <summary>
-        /// Puts one encoded character into workData, starting a new line with CRLF once the line
-        /// holds MAX_LINE_LEN characters, and writes workData out before it can overflow.
+        /// Shared by all instances; holds one byte per 6-bit value, so exactly 64 entries.
         /// </summary>
-        private void PutChar(byte value)
-        {
-            if (lineLen == MAX_LINE_LEN)
-            {
-                workData[workDataPos++] = (byte) '\r';
-                workData[workDataPos++] = (byte) '\n';
-                lineLen = 0;
-            }
-            workData[workDataPos++] = value;
-            lineLen++;
+        private static   CharMap     charMap;
 
-            if (workDataPos > MAX_BUFFER_SIZE - 3)
+        private System.IO.Stream     pStream;
+        private Base64Options        base64Opt;
+
+        private byte[]               workData;
+        private int                  workDataPos;
+        private int                  lineLen;
+        private int                  workDataReadLen;
+        private int                  bitSelect;
+        private byte                 lastBits;
+        private bool                 foundEndOfData;
+
+        private bool IsReading()
+        {
+            return (base64Opt == Base64Options.Decode);
+        }
+
+
+        private bool IsWriting()
+        {
+            return (base64Opt == Base64Options.Encode);
+        }
+
+
+        /// <summary>
+        /// A stream decodes or encodes, never both; the option fixes which of CanRead and CanWrite
+        /// is true.
+        /// </summary>
+        public Base64Stream(System.IO.Stream stream,
+                            Base64Options option)
+        {
+            this.pStream            = stream;
+            this.base64Opt          = option;
+            byte[] lWorkData = new byte[MAX_BUFFER_SIZE];
+            lWorkData.Initialize();
+            this.workData           = lWorkData;
+            this.workDataPos        = 0;
+            this.lineLen            = 0;
+            this.workDataReadLen    = 0;
+            this.bitSelect = 0;
+            this.lastBits = 0x00;
+            this.foundEndOfData = false;
+        }
+
+
+        public override bool CanRead
+        {
+            get
             {
-                pStream.Write(workData, 0, workDataPos);
-                workDataPos = 0;
-            }
+                return IsReading();
+            }   /* CanRead */
+        }
+
+        public override bool CanSeek
+        {
+            get
+            {
+                return false;
+            }   /* CanSeek */
+        }
+
+        public override bool CanWrite
+        {
+            get
+            {
+                return IsWriting();
+            }   /* CanWrite */
         }
 
         /// <summary>
-        /// Encodes three bytes into four characters; bitSelect counts the bytes of the group seen
-        /// so far and lastBits holds the bits that wait for the next character.
+        /// When encoding, pending output is flushed into the inner stream before it is closed; a
+        /// null inner stream, as after a first Close, makes this a no-op.
         /// </summary>
-        public override void Write(byte[] buffer, int offset, int count)
+        public override void Close()
         {
-            for (int i = offset; i < offset + count; i++)
+            if (pStream != null)
             {
-                byte value = buffer[i];
-                switch (bitSelect)
+                if (IsWriting())
                 {
-                    case 0:
-                        PutChar(charMap.values[value >> 2]);
-                        lastBits = (byte) ((value & 0x03) << 4);
-                        bitSelect = 1;
-                        break;
-                    case 1:
-                        PutChar(charMap.values[lastBits | (value >> 4)]);
-                        lastBits = (byte) ((value & 0x0f) << 2);
-                        bitSelect = 2;
-                        break;
-                    default:
-                        PutChar(charMap.values[lastBits | (value >> 6)]);
-                        PutChar(charMap.values[value & 0x3f]);
-                        bitSelect = 0;
-                        break;
+                    Flush();
+                    pStream.Flush();
                 }
+
+                pStream.Close();
+                pStream = null;
             }
         }
 
-        /// <summary>
-        /// Encodes the one or two bytes left of a group with '=' padding, then writes workData
-        /// into the inner stream.
-        /// </summary>
-        public override void Flush()
+        public void CloseStream()
         {
-            if (IsWriting())
-            {
-                if (bitSelect != 0)
-                {
-                    PutChar(charMap.values[lastBits]);
-                    PutChar((byte) '=');
-                    if (bitSelect == 1)
-                        PutChar((byte) '=');
-                    bitSelect = 0;
-                }
-                pStream.Write(workData, 0, workDataPos);
-                workDataPos = 0;
-            }
-        }
-
-        /// <summary>
-        /// Decodes four characters into three bytes, passing over line breaks and anything else
-        /// outside the alphabet; the data ends at '=' or at the end of the inner stream.
-        /// </summary>
-        public override int Read(byte[] buffer, int offset, int count)
-        {
-            int produced = 0;
-
-            while (produced < count && !foundEndOfData)
-            {
-                if (workDataPos == workDataReadLen)
-                {
-                    workDataReadLen = pStream.Read(workData, 0, MAX_BUFFER_SIZE);
-                    workDataPos = 0;
-                    foundEndOfData = (workDataReadLen == 0);
-                    continue;
-                }
-
-                byte c = workData[workDataPos++];
-                int value = Array.IndexOf(charMap.values, c);
-                if (c == (byte) '=')
-                {
-                    foundEndOfData = true;
-                }
-                else if (value >= 0)
-                {
-                    if (bitSelect != 0)
-                        buffer[offset + produced++] = (byte) (lastBits | (value >> (6 - 2 * bitSelect)));
-                    lastBits = (byte) (value << (2 + 2 * bitSelect));
-                    bitSelect = (bitSelect + 1) % 4;
-                }
-            }
-
-            return produced;
-        }
-
-        public override long Length
-        {
-            get { throw new NotSupportedException(); }
-        }
-
-        public override long Position
-        {
-            get { throw new NotSupportedException(); }
-            set { throw new NotSupportedException(); }
-        }
-
-        public override long Seek(long offset, System.IO.SeekOrigin origin)
-        {
-            throw new NotSupportedException();
-        }
-
-        public override void SetLength(long value)
-        {
-            throw new NotSupportedException();
+            Close();
         }
     }     /* Base64Stream */
 }   /* Cedar.Compression.Zlib */

@@ -1,171 +1,208 @@
 namespace Cedar.Compression.Zlib
 {
     using System;
+    using System.Runtime.InteropServices;
 
-    public partial class CompressionStream
+    /// <summary>
+    /// Bit 0x10 marks a compressing option and the low four bits carry the level, so
+    /// CompressLevelSix is 16 | 6 = 22. Compress is 31, low bits 15, which falls outside 0..9.
+    /// Decompress is 32 and has no 0x10 bit.
+    /// </summary>
+    public enum CompressionOptions
     {
-        private const int            Z_OK         = 0;
-        private const int            Z_STREAM_END = 1;
-        private const int            Z_BUF_ERROR  = -5;
-        private const int            Z_NO_FLUSH   = 0;
-        private const int            Z_FINISH     = 4;
+        CompressBest         = 25 /* CompressLevelNine */,
+        CompressLevelNine    = 25,
+        CompressLevelEight   = 24,
+        CompressLevelSeven   = 23,
+        CompressLevelSix     = 22,
+        CompressLevelFive    = 21,
+        CompressLevelFour    = 20,
+        CompressLevelThree   = 19,
+        CompressLevelTwo     = 18,
+        CompressLevelOne     = 17,
+        CompressLevelZero    = 16,
+        CompressFast         = 17,
+        CompressNone         = 16,
+        Compress             = 31,
+        Decompress           = 32
+    }   /* CompressionOptions */;
+
+    public partial class CompressionStream:  System.IO.Stream
+    {
+        private const int            MAX_BUFFER_SIZE = 4000;
+
+        private System.IO.Stream     pStream;
+        private CompressionOptions   compressOpt;
+        private bool                 success;
+        private unsafe z_stream_s*    pStreamInfo;
+
+        private byte[]               workData;
+        private int                  workDataPos;
+        private UInt32               crcValue;
+        private UInt64               bytesIn;
+        private UInt64               bytesOut;
 
         /// <summary>
-        /// Compresses into the stream when the option is a compress option, else decompresses
-        /// from it.
+        /// Takes the low four bits as the level; anything above 9, such as 15 from Compress,
+        /// becomes -1.
         /// </summary>
-        public unsafe CompressionStream(System.IO.Stream stream,
-                                        CompressionOptions option)
+        private int CompressionLevel(CompressionOptions opt)
         {
-            this.pStream            = stream;
-            this.compressOpt        = option;
-            this.workData           = new byte[MAX_BUFFER_SIZE];
-            this.workDataPos        = 0;
-            this.pStreamInfo        = (z_stream_s*) Module.calloc(1, (uint) sizeof(z_stream_s));
+            int compLevel = ((int) opt) & 0x0f;
 
-            int rc;
+            if ((compLevel < 0) || (compLevel > 9))
+            {
+                compLevel = -1;
+            }
+
+            return compLevel;
+        }
+
+        private bool IsReading()
+        {
+            // True only when the 32 bit is set, so every compress option reads as false.
+            return ((compressOpt & CompressionOptions.Decompress) != 0);
+        }
+
+
+        private bool IsWriting()
+        {
+            // Tests the 0x10 bit shared by every compress option from 16 to 31.
+            return ((((int) compressOpt) & 0x10) != 0);
+        }
+
+
+        /// <summary>
+        /// Ends the deflate or inflate state to match the direction, then releases the native
+        /// block; both fields are cleared afterwards.
+        /// </summary>
+        private unsafe void FreeResources()
+        {
             if (IsWriting())
-                rc = Module.deflateInit_(pStreamInfo, CompressionLevel(option), Module.zlibVersion(), sizeof(z_stream_s));
+            {
+                Module.deflateEnd(pStreamInfo);
+            }
             else
-                rc = Module.inflateInit_(pStreamInfo, Module.zlibVersion(), sizeof(z_stream_s));
-
-            if (rc != Z_OK)
             {
-                FreeResources();
-                throw Fault(rc);
+                Module.inflateEnd(pStreamInfo);
             }
-            this.success = true;
+
+            Module.delete(pStreamInfo);
+            pStreamInfo      = null;
+            this.pStream     = null;
         }
 
-        private CompressionException Fault(int zlibCode)
-        {
-            this.success = false;
-            return new CompressionException(CompressionExceptionCode.ModuleZLib, zlibCode);
-        }
 
-        /// <summary>
-        /// Deflates what is in next_in with the flush mode given and writes all the output that
-        /// zlib makes into the inner stream. Z_BUF_ERROR only says that there was nothing to do.
-        /// </summary>
-        private unsafe void Deflate(int flush)
+        public static unsafe string ZLibVersion
         {
-            do
+            get
             {
-                int rc;
-                fixed (byte* pWork = workData)
+                // Copies the native version string into a managed string.
+                return new String(Module.zlibVersion());
+            }   /* ZLibVersion */
+        }
+
+        /// <summary>Return a proper Compression Option for a given compression level</summary>
+        public  static CompressionOptions GetLevel(int nLevel)
+        {
+            CompressionOptions opt;
+
+            if (0 <= nLevel && nLevel <= 9)
+            {
+                // ORs the level into 16, so level 4 gives 20, CompressLevelFour. Out-of-range
+                // levels give Compress.
+                opt = (CompressionOptions) (((int) CompressionOptions.CompressLevelZero) | nLevel);
+            }
+            else
+            {
+                opt = CompressionOptions.Compress;
+            }
+
+            return opt;
+        }
+
+        /// <summary>Return CRC for data stream</summary>
+        public UInt32 CRC
+        {
+            get
+            {
+                return this.crcValue;
+            }   /* CRC */
+        }
+
+        /// <summary>Return Bytes In for data stream</summary>
+        public UInt64 BytesIn
+        {
+            get
+            {
+                return this.bytesIn;
+            }   /* BytesIn */
+        }
+
+        /// <summary>Return Bytes Out for data stream</summary>
+        public UInt64 BytesOut
+        {
+            get
+            {
+                return this.bytesOut;
+            }   /* BytesOut */
+        }
+
+        /// <summary>Return Compression percent for data stream</summary>
+        public double CompressionRatio
+        {
+            // The percentage saved, with the larger side as the divisor. 1000 bytes compressed
+            // into 250 gives 100 - 25 = 75. A zero divisor gives 0 instead of dividing.
+            get
+            {
+                double ratio;
+
+                if (IsWriting())
                 {
-                    pStreamInfo->next_out  = pWork;
-                    pStreamInfo->avail_out = MAX_BUFFER_SIZE;
-                    rc = Module.deflate(pStreamInfo, flush);
+                    if (bytesIn == 0)
+                        ratio = 0.0;
+                    else
+                        ratio = (100.0 - (bytesOut * 100.0) / bytesIn);
                 }
-                if (rc < 0 && rc != Z_BUF_ERROR)
-                    throw Fault(rc);
-
-                pStream.Write(workData, 0, MAX_BUFFER_SIZE - (int) pStreamInfo->avail_out);
-                this.bytesIn  = pStreamInfo->total_in;
-                this.bytesOut = pStreamInfo->total_out;
-            }
-            while (pStreamInfo->avail_out == 0);
-        }
-
-        public override unsafe void Write(byte[] buffer, int offset, int count)
-        {
-            // crc32 starts over on a null pointer, which an empty array gives.
-            if (count == 0)
-                return;
-
-            fixed (byte* pData = buffer)
-            {
-                this.crcValue = Module.crc32(crcValue, pData + offset, (uint) count);
-                pStreamInfo->next_in  = pData + offset;
-                pStreamInfo->avail_in = (uint) count;
-                Deflate(Z_NO_FLUSH);
-            }
-        }
-
-        /// <summary>
-        /// Inflates into the buffer until it is full or the zlib stream ends; input that ends
-        /// before the zlib stream does is a fault, as is corrupt input.
-        /// </summary>
-        public override unsafe int Read(byte[] buffer, int offset, int count)
-        {
-            if (count == 0)
-                return 0;
-
-            fixed (byte* pData = buffer, pWork = workData)
-            {
-                pStreamInfo->next_out  = pData + offset;
-                pStreamInfo->avail_out = (uint) count;
-
-                while (pStreamInfo->avail_out > 0)
+                else
                 {
-                    if (pStreamInfo->avail_in == 0)
-                    {
-                        pStreamInfo->avail_in = (uint) pStream.Read(workData, 0, MAX_BUFFER_SIZE);
-                        workDataPos = 0;
-                    }
-                    pStreamInfo->next_in = pWork + workDataPos;
-                    int rc = Module.inflate(pStreamInfo, Z_NO_FLUSH);
-                    workDataPos = (int) (pStreamInfo->next_in - pWork);
-                    this.bytesIn  = pStreamInfo->total_in;
-                    this.bytesOut = pStreamInfo->total_out;
-
-                    if (rc == Z_STREAM_END)
-                        break;
-                    if (rc != Z_OK)
-                        throw Fault(rc);
+                    if (bytesOut == 0)
+                        ratio = 0.0;
+                    else
+                        ratio = (100.0 - (bytesIn * 100.0) / bytesOut);
                 }
 
-                int produced = count - (int) pStreamInfo->avail_out;
-                this.crcValue = Module.crc32(crcValue, pData + offset, (uint) produced);
-                return produced;
-            }
+                return ratio;
+            }   /* CompressionRatio */
         }
 
-        /// <summary>
-        /// What zlib has made is already written by Write, so this passes the flush on.
-        /// </summary>
-        public override void Flush()
+        public override bool CanRead
         {
-            if (pStream != null)
-                pStream.Flush();
-        }
-
-        /// <summary>
-        /// A compressing stream is finished first, then the inner stream is closed and the native
-        /// state freed; a second Close does nothing.
-        /// </summary>
-        public override unsafe void Close()
-        {
-            if (pStreamInfo != null)
+            get
             {
-                if (IsWriting() && success)
-                    Deflate(Z_FINISH);
-
-                pStream.Close();
-                FreeResources();
-            }
+                return IsReading();
+            }   /* CanRead */
         }
 
-        public override long Length
+        public override bool CanSeek
         {
-            get { throw new NotSupportedException(); }
+            get
+            {
+                return false;
+            }   /* CanSeek */
         }
 
-        public override long Position
+        public override bool CanWrite
         {
-            get { throw new NotSupportedException(); }
-            set { throw new NotSupportedException(); }
+            get
+            {
+                return IsWriting();
+            }   /* CanWrite */
         }
 
-        public override long Seek(long offset, System.IO.SeekOrigin origin)
+        public void CloseStream()
         {
-            throw new NotSupportedException();
-        }
-
-        public override void SetLength(long value)
-        {
-            throw new NotSupportedException();
+            Close();
         }
     }     /* CompressionStream */
 }   /* Cedar.Compression.Zlib */
