@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security;
 
@@ -14,8 +13,8 @@ internal partial class Module
     public static extern unsafe uint crc32(uint crc, byte* buf, uint len);
     [DllImport("libz.so.1"), SuppressUnmanagedCodeSecurity]
     public static extern unsafe int inflate(z_stream_s* strm, int flush);
-    [DllImport("libc", EntryPoint = "free"), SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void delete(void *ptr);
+    [DllImport("libc"), SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void free(void *ptr);
     [DllImport("libz.so.1"), SuppressUnmanagedCodeSecurity]
     public static extern unsafe int inflateEnd(z_stream_s* strm);
     [DllImport("libz.so.1"), SuppressUnmanagedCodeSecurity]

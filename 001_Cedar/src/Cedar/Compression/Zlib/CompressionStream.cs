@@ -87,7 +87,7 @@ namespace Cedar.Compression.Zlib
                 Module.inflateEnd(pStreamInfo);
             }
 
-            Module.delete(pStreamInfo);
+            Module.free(pStreamInfo);
             pStreamInfo      = null;
             this.pStream     = null;
         }
