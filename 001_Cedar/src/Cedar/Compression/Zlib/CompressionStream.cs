@@ -10,7 +10,7 @@ namespace Cedar.Compression.Zlib
     /// </summary>
     public enum CompressionOptions
     {
-        CompressBest         = 25 /* CompressLevelNine */,
+        CompressBest         = CompressLevelNine,
         CompressLevelNine    = 25,
         CompressLevelEight   = 24,
         CompressLevelSeven   = 23,
@@ -21,11 +21,11 @@ namespace Cedar.Compression.Zlib
         CompressLevelTwo     = 18,
         CompressLevelOne     = 17,
         CompressLevelZero    = 16,
-        CompressFast         = 17,
-        CompressNone         = 16,
+        CompressFast         = CompressLevelOne,
+        CompressNone         = CompressLevelZero,
         Compress             = 31,
         Decompress           = 32
-    }   /* CompressionOptions */;
+    }   /* CompressionOptions */
 
     public partial class CompressionStream:  System.IO.Stream
     {
