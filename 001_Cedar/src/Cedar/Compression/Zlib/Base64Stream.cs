@@ -7,7 +7,7 @@ namespace Cedar.Compression.Zlib
     {
         Encode          = 0,
         Decode          = 1
-    }   /* Base64Options */;
+    }   /* Base64Options */
 
     public partial class Base64Stream:  System.IO.Stream
     {
@@ -15,7 +15,7 @@ namespace Cedar.Compression.Zlib
         /// <summary>
         /// Encoded output lines are kept to this many characters.
         /// </summary>
-        private const int            MAX_LINE_LEN  = 0x4c /* 0x4c = 76 */;
+        private const int            MAX_LINE_LEN  = 76;
 
         /// <summary>
         /// Laid out sequentially so the 64-entry table marshals as a fixed inline byte array.
@@ -64,9 +64,7 @@ namespace Cedar.Compression.Zlib
         {
             this.pStream            = stream;
             this.base64Opt          = option;
-            byte[] lWorkData = new byte[MAX_BUFFER_SIZE];
-            lWorkData.Initialize();
-            this.workData           = lWorkData;
+            this.workData           = new byte[MAX_BUFFER_SIZE];
             this.workDataPos        = 0;
             this.lineLen            = 0;
             this.workDataReadLen    = 0;
