@@ -74,7 +74,7 @@ namespace Cedar.Data
 			dbCommand.Parameters.Add( dbParam );
 												
 			dbParam.DbType	= DbType.Int32;
-			dbParam.Value	= par.IsNull ? DBNull.Value : par.Native as Object; ;
+			dbParam.Value	= par.IsNull ? DBNull.Value : par.Native as Object;
 		}							
 									  
 		public static void AddParam( IDbCommand dbCommand, TpInt16 par )
@@ -89,7 +89,7 @@ namespace Cedar.Data
 		public static void SetParam( IDataParameter dbParameter, TpInt32 par )
 		{
 			dbParameter.DbType	= DbType.Int32;
-			dbParameter.Value	= par.IsNull ? DBNull.Value : par.Native as Object; ;
+			dbParameter.Value	= par.IsNull ? DBNull.Value : par.Native as Object;
 		}										  
 
 		public static void AddParam( IDbCommand dbCommand, TpString par )
@@ -98,7 +98,7 @@ namespace Cedar.Data
 			dbCommand.Parameters.Add( dbParam );
 
 			dbParam.DbType	= DbType.String;
-			dbParam.Value	= par.IsNull ? DBNull.Value : par.Native as Object; ;
+			dbParam.Value	= par.IsNull ? DBNull.Value : par.Native as Object;
 		}
 
 		public static IDataReader ReadSingleRecord( IDbCommand command )
